@@ -91,7 +91,7 @@ namespace UnityEngine {
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type) {
             Component c = AddComponentInternal(type);
-            if (awoken && active) EngineHost.Wake(c);
+            if (!EngineHost.building && !isAsset && active) { awoken = true; EngineHost.Wake(c); }
             return c;
         }
         internal Component AddComponentInternal(Type type) {
@@ -186,7 +186,7 @@ namespace UnityEngine {
 
     public class Behaviour : Component {
         private bool isEnabled = true;
-        internal bool started, awake;
+        internal bool started, awake, awakeSent;
         internal int guiDepth;
         public bool enabled {
             get { return isEnabled; }
@@ -324,7 +324,7 @@ namespace UnityEngine {
         internal static readonly List<KeyValuePair<float, Object>> pendingDestroys = new List<KeyValuePair<float, Object>>();
         internal static int pendingLevel = -1;
         internal static float levelLoadTime, fixedAccumulator;
-        private static bool building;
+        internal static bool building;
         private static readonly List<GameObject> built = new List<GameObject>();
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> methodCache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 
@@ -369,8 +369,7 @@ namespace UnityEngine {
             building = true;
             try { scene.Value(); } finally { building = false; }
             GameObject[] fresh = objects.Except(kept).ToArray();
-            foreach (GameObject go in fresh) if (go.active && !go.isAsset) WakeObject(go, false);
-            foreach (GameObject go in fresh) if (go.active && !go.isAsset) EnableObject(go);
+            foreach (GameObject go in fresh) if (go.active && !go.isAsset) WakeObject(go);
             foreach (GameObject go in kept) if (!go.destroyed) Send(go, "OnLevelWasLoaded", index);
         }
 
@@ -464,22 +463,22 @@ namespace UnityEngine {
             foreach (Component c in go.components.ToArray()) if (!c.destroyed) Send(c, message, arg);
         }
 
+        // Awake, then OnEnable when enabled; a script enabled during its own Awake gets one OnEnable.
         internal static void Wake(Component c) {
-            if (c is Behaviour b) {
-                if (b.awake) return;
-                b.awake = true;
+            Behaviour b = c as Behaviour;
+            if (b != null) {
+                if (b.awakeSent) return;
+                b.awakeSent = true;
             }
             Send(c, "Awake");
-            if (c is Behaviour be && be.enabled && !be.destroyed && be.go.active) Send(be, "OnEnable");
+            if (b == null) return;
+            b.awake = true;
+            if (b.enabled && !b.destroyed && b.go.active) Send(b, "OnEnable");
         }
-        private static void WakeObject(GameObject go, bool enable) {
-            if (go.awoken || go.isAsset) return;
+        private static void WakeObject(GameObject go) {
+            if (go.isAsset) return;
             go.awoken = true;
-            foreach (Component c in go.components.ToArray()) {
-                if (c is Behaviour b) { if (b.awake) continue; b.awake = true; }
-                if (!c.destroyed && go.active) Send(c, "Awake");
-                if (enable && c is Behaviour be && be.enabled && !be.destroyed && go.active) Send(be, "OnEnable");
-            }
+            foreach (Component c in go.components.ToArray()) if (!c.destroyed && go.active) Wake(c);
         }
         private static void EnableObject(GameObject go) {
             foreach (Behaviour b in go.components.OfType<Behaviour>().ToArray())
@@ -488,7 +487,7 @@ namespace UnityEngine {
 
         internal static void Activate(GameObject go) {
             if (go.isAsset || building) return;
-            if (!go.awoken) { WakeObject(go, true); return; }
+            if (!go.awoken) { WakeObject(go); return; }
             EnableObject(go);
         }
         internal static void Deactivate(GameObject go) {
@@ -613,7 +612,7 @@ namespace UnityEngine {
             root.transform.position = position;
             root.transform.rotation = rotation;
             if (!wasBuilding)
-                foreach (Transform t in root.transform.Descendants(true)) if (t.gameObject.active) WakeObject(t.gameObject, true);
+                foreach (Transform t in root.transform.Descendants(true)) if (t.gameObject.active) WakeObject(t.gameObject);
             return root;
         }
 
