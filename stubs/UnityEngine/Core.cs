@@ -345,6 +345,8 @@ namespace UnityEngine {
 
         // Clears every object, routine, input and time value, as a fresh start of the player.
         public static void Reset() {
+            platform = RuntimePlatform.Android; systemLanguage = SystemLanguage.English;
+            screenWidth = 1024; screenHeight = 768; deviceId = DefaultDeviceId(); hostMap.Clear();
             objects.Clear(); routines.Clear(); pendingDestroys.Clear(); built.Clear();
             pendingLevel = -1; levelLoadTime = fixedAccumulator = 0; building = quitRequested = false;
             Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0; Time.frameCount = 0; Time.timeScale = 1;
