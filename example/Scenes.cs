@@ -10,6 +10,8 @@ namespace Example {
 
         public static void Register(bool guiComics) {
             EngineHost.RegisterScene(MainMenuScene, "Main Menu", BuildMainMenu);
+            EngineHost.RegisterScene(ComicScene, "Comic", () => BuildComic(guiComics));
+            EngineHost.RegisterScene(FirstLevel, "Rooftops", BuildFirstLevel);
         }
 
         // Placeholders.

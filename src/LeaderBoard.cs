@@ -182,7 +182,7 @@ public class LeaderBoard : MonoBehaviour {
 		requestingServer=true;
 		loadingScores=true;
 		
-		WWW networkTest = new WWW("http://game-server.example/ninjahoodie/NetworkTest.txt");
+		WWW networkTest = new WWW("http://gameserver.example/ninjahoodie/NetworkTest.txt");
 		
 		yield return networkTest;
 		
