@@ -180,14 +180,14 @@ namespace UnityEngine {
         internal virtual void CopyTo(Component copy, Func<object, object> remap) {
             for (Type t = GetType(); t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    f.SetValue(copy, remap(f.GetValue(this)));
+                    if (!f.IsDefined(typeof(NonSerializedAttribute))) f.SetValue(copy, remap(f.GetValue(this)));
         }
     }
 
     public class Behaviour : Component {
         private bool isEnabled = true;
-        internal bool started, awake, awakeSent;
-        internal int guiDepth;
+        [NonSerialized] internal bool started, awake, awakeSent;
+        [NonSerialized] internal int guiDepth;
         public bool enabled {
             get { return isEnabled; }
             set {

@@ -212,7 +212,7 @@ namespace UnityEngine {
 
     public class AudioSource : Behaviour, IEngineMessages {
         private float sourceVolume = 1f;
-        private float playingUntil = -1f;
+        [NonSerialized] private float playingUntil = -1f;
         public AudioClip clip;
         public bool playOnAwake = true, loop, mute;
         public float panLevel = 1f, pitch = 1f;

@@ -105,8 +105,8 @@ namespace UnityEngine {
         public Vector3 velocity;
         public bool useGravity = true, isKinematic;
         public float mass = 1f;
-        internal Vector3 lastPosition;
-        internal bool moved;
+        [NonSerialized] internal Vector3 lastPosition;
+        [NonSerialized] internal bool moved;
 
         public void AddForce(Vector3 force, ForceMode mode) {
             velocity += mode == ForceMode.Impulse ? force / mass : mode == ForceMode.VelocityChange ? force : force * Time.fixedDeltaTime / (mode == ForceMode.Force ? mass : 1f);
