@@ -101,9 +101,8 @@ public class ComicBrowser : MonoBehaviour {
 
                                     FadeOut fadeoutInstance = gameObject.AddComponent<FadeOut>();//Initiate a scene switch.
                                     fadeoutInstance.levelNumberToSwitchTo = PersistentGameData.level;
-                                    // Comic was already advanced above, so this compares the next
-                                    // comic's index, not the one just shown.
-                                    if (PersistentGameData.comic == comics.Length - 1) {
+                                    // The loading text is hidden only when going to the level that follows the last comic.
+                                    if (PersistentGameData.level == comics[comics.Length - 1].levelAfterComic) {
                                         fadeoutInstance.showLoading = false;
                                     }
                                     switchInitiated = true;

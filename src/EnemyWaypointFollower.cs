@@ -55,7 +55,7 @@ public class EnemyWaypointFollower : MonoBehaviour
 			
 			// Dying or getting within one unit of the player ends path following early;
 			// enemyScript must be set by whoever spawns this.
-			if(enemyScript.health < 0 || Vector3.Distance(transform.position, enemyScript.playerTransform.position) < 1f)
+			if(enemyScript.health < 1 || Vector3.Distance(transform.position, enemyScript.playerTransform.position) < 1f)
 			{
 				MonoBehaviour[] behaviourComponents = gameObject.GetComponentsInChildren<MonoBehaviour>();	
 				

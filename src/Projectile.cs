@@ -135,10 +135,12 @@ public class Projectile : MonoBehaviour
 				}
 				else
 				{
-					// Shooting down an enemy projectile counts as a hit, but hit stays false, so
-					// OnDestroy also records a miss.
+					// Shooting down an enemy projectile counts as a hit; hit is set so that
+					// OnDestroy does not also record a miss.
 					if(source == ProjectileSource.PlayerProjectile)
 						weaponControllerReference.RegisterHit();
+					
+					hit = true;
 					
 					if(arced && afterEffect != null)
 					{

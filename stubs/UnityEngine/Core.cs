@@ -385,6 +385,7 @@ namespace UnityEngine {
             Time.deltaTime = frame * Time.timeScale;
             Time.time += Time.deltaTime;
 
+            foreach (Behaviour b in LiveBehaviours()) if (!b.started && b.enabled) StartBehaviour(b);
             fixedAccumulator += Time.deltaTime;
             while (fixedAccumulator >= Time.fixedDeltaTime && Time.deltaTime > 0) {
                 fixedAccumulator -= Time.fixedDeltaTime;
