@@ -11,7 +11,13 @@ namespace Example {
         public static void Register(bool guiComics) {
             EngineHost.RegisterScene(MainMenuScene, "Main Menu", BuildMainMenu);
             EngineHost.RegisterScene(ComicScene, "Comic", () => BuildComic(guiComics));
+            EngineHost.RegisterScene(TrainingScene, "Training", BuildTraining);
             EngineHost.RegisterScene(FirstLevel, "Rooftops", BuildFirstLevel);
+            EngineHost.RegisterScene(FirstLevel + 1, "Boss One", BuildBossOne);
+            EngineHost.RegisterScene(FirstLevel + 2, "Boss Two", BuildBossTwo);
+            EngineHost.RegisterScene(FirstLevel + 3, "Boss Three", BuildBossThree);
+            EngineHost.RegisterScene(FirstLevel + 4, "Boss Four", BuildBossFour);
+            EngineHost.RegisterScene(ClosingScene, "Thanks For Playing", BuildClosing);
         }
 
         // Placeholders.
