@@ -76,6 +76,23 @@ namespace Tests {
         }
 
         [Fact]
+        public void ALevelLeftSendsItsResultWithItsTimeAndAverageFrameRate() {
+            using (GameServer server = new GameServer())
+            using (GameRun g = new GameRun(null, "--host", server.Host, "--device", "me")) {
+                PlayerPrefs.SetInt("level", 3);
+                EngineHost.LoadLevelNow(0);
+                g.Do("wait 6", "tap 392 678");
+                for (int i = 0; i < 300 && !(g.Shows("shoot button") && g.Drawn("shoot button").alpha == 1f); i++) g.Do("wait 0.1");
+                g.Do("tap 896 48", "wait 0.1");
+                Rect menu = g.Drawn("Main Menu").rect;
+                g.Do(FormattableString.Invariant($"tap {menu.x + menu.width / 2} {menu.y - 10}"), "wait 1");
+                Assert.Equal(0, Application.loadedLevel);
+                string result = server.Requests.Single(r => r.StartsWith("register_score.php type=ls"));
+                Assert.Matches("^register_score.php type=ls&devid=me&levid=3&score=0&levtime=[1-9][.0-9]*&levfps=[1-6][0-9]$", result);
+            }
+        }
+
+        [Fact]
         public void RequestsMadeOfflineAreQueuedAndSentWithTheRegistrationAtTheNextStart() {
             string prefs = Path.GetTempFileName();
             using (GameRun g = new GameRun(prefs, "--host", GameServer.HostOption(1), "--device", "me")) {
