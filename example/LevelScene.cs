@@ -74,7 +74,8 @@ namespace Example {
             return player;
         }
 
-        // "Main Camera", "GUI" (HUD, pause, round failed, screen effects, ready/fight after the entry text's fade in) and "Audio".
+        // "Main Camera", "GUI" (HUD, pause, round failed, screen effects, ready/fight after the entry text's fade in), "Audio"
+        // and "Web Interface" (mouse and keys on a desktop platform; on a phone it removes itself).
         public static GameObject BuildCameraGuiAndAudio(string entryText, AudioClip music) {
             GameObject cam = Obj("Main Camera");
             cam.tag = "MainCamera";
@@ -126,7 +127,9 @@ namespace Example {
             Source(Obj("Music Track", audio), music, true);
             GameObject sfx = Obj("Sound FX", audio);
             Source(sfx);
-            sfx.AddComponent<SoundEffectPlayerSource>().sounds = new[] { Sound("explosion", 1f), Sound("smash", 0.5f), Sound("whoosh", 0.4f) };
+            sfx.AddComponent<SoundEffectPlayerSource>().sounds = new[] { Sound("explosion", 1f), Sound("smash", 0.5f), Sound("whoosh", 0.4f),
+                Sound("hit", 0.3f), Sound("splash", 0.5f), Sound("chop", 0.4f), Sound("enemy slash", 0.4f), Sound("throw", 0.3f) };
+            Obj("Web Interface").AddComponent<WebInterface>();
             return gui;
         }
 
@@ -182,9 +185,10 @@ namespace Example {
         }
 
         // Along +z: a speech stop, a stop with two spawn groups (a far shooter that runs in along the
-        // line of aim, then one that comes within reach), a stretch with lanes and a camera delta, the end.
+        // line of aim, then one that comes within reach), a stretch with lanes and a camera delta, the
+        // rooftops with the other enemies and the props (example/Enemies.cs), the end.
         private static void BuildFirstLevel() {
-            Waypoint[] path = Path("Waypoint", new Vector3(0, 0, 0), new Vector3(0, 0, 24), new Vector3(0, 0, 48), new Vector3(0, 0, 72), new Vector3(0, 0, 120));
+            Waypoint[] path = Path("Waypoint", new Vector3(0, 0, 0), new Vector3(0, 0, 24), new Vector3(0, 0, 48), new Vector3(0, 0, 72), new Vector3(0, 0, 230));
             path[0].tag = "First Waypoint";
             BuildPlayer(path[0].transform.position);
             BuildCameraGuiAndAudio("The Dojo Rooftops", Sound("rooftops music", 120f));
@@ -197,6 +201,9 @@ namespace Example {
             path[3].lanesEnabled = true;
             path[3].laneWidth = 1.5f;
             path[3].newCameraDelta = new Vector3(0, 0.5f, -1);
+            Waypoint[] rooftops = BuildRooftops(new Vector3(0, 0, 120));
+            path[3].nextWaypoint = rooftops[0];
+            rooftops[rooftops.Length - 1].nextWaypoint = path[4];
             path[4].objectToEnableOnPass = EndOfChapter(1, 4);
         }
     }

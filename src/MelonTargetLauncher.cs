@@ -83,9 +83,7 @@ public class MelonTargetLauncher : MonoBehaviour
 				//Play a taunting random speech bubble
 				while(nextSpeech == lastSpeech)
 				{
-					// The index range comes from the encouragement array but indexes the taunt
-					// array, so both arrays need the same length.
-					nextSpeech = Random.Range(0, encouragementSpeechesWhenHit.Length);
+					nextSpeech = Random.Range(0, tauntSpeechesWhenMissed.Length);
 				}
 				lastSpeech = nextSpeech;
 				currentEnabledSpeech = tauntSpeechesWhenMissed[nextSpeech];

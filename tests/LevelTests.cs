@@ -37,7 +37,7 @@ namespace Tests {
 
         [Fact]
         public void TheLevelRunsThroughSpeechSpawnGroupsAndLanesSavingEachWaypointToTheComic() {
-            using (GameRun g = Resume("")) {
+            using (GameRun g = Resume("", 40)) {
                 Transform player = Player;
                 g.Do("wait 3");
                 Assert.True(g.Shows("The Dojo Rooftops"));
@@ -73,7 +73,7 @@ namespace Tests {
                 g.Do("tilt 0 0.5", "wait 1.5");
                 Assert.InRange(player.position.x, -0.76f, -0.7f);
                 Assert.InRange(Camera.main.transform.position.y, 1.9f, 2f);
-                Until(g, () => g.Logged("scene 1 loaded"));
+                Until(g, () => { g.Do(Shoot, "wait 0.3"); return g.Logged("scene 1 loaded"); }, 120);
                 Assert.Equal(1, PersistentGameData.comic);
             }
         }

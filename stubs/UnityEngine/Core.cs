@@ -373,6 +373,13 @@ namespace UnityEngine {
             GameObject[] fresh = objects.Except(kept).ToArray();
             foreach (GameObject go in fresh) if (go.active && !go.isAsset) WakeObject(go);
             foreach (GameObject go in kept) if (!go.destroyed) Send(go, "OnLevelWasLoaded", index);
+            // What the scene destroys as it wakes is gone before its first Start, as in the engine.
+            FlushDestroys();
+        }
+
+        private static void FlushDestroys() {
+            foreach (KeyValuePair<float, Object> d in pendingDestroys.ToArray())
+                if (d.Key <= Time.time) { pendingDestroys.Remove(d); DestroyNow(d.Value); }
         }
 
         public static void RunFrames(int count) { for (int i = 0; i < count && !quitRequested; i++) RunFrame(); }
@@ -405,8 +412,7 @@ namespace UnityEngine {
             GUI.RunFrame(LiveBehaviours().Where(b => b.enabled && b is MonoBehaviour && FindMethod(b.GetType(), "OnGUI") != null).ToList());
             RunRoutines(c => c.waitFor is WaitForEndOfFrame);
 
-            foreach (KeyValuePair<float, Object> d in pendingDestroys.ToArray())
-                if (d.Key <= Time.time) { pendingDestroys.Remove(d); DestroyNow(d.Value); }
+            FlushDestroys();
             Input.EndFrame();
             if (pendingLevel >= 0) {
                 int level = pendingLevel;
