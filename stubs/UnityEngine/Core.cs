@@ -108,10 +108,6 @@ namespace UnityEngine {
             foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type) {
-            foreach (Component c in components) if (!c.destroyed && c.GetType().Name == type) return c;
-            return null;
-        }
         public T[] GetComponents<T>() where T : Component {
             return components.Where(c => !c.destroyed && c is T).Cast<T>().ToArray();
         }
@@ -151,7 +147,6 @@ namespace UnityEngine {
         public static GameObject FindWithTag(string tag) {
             return EngineHost.SceneObjects().FirstOrDefault(go => go.active && go.tag == tag);
         }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
     }
 
     public class Component : Object {
@@ -163,7 +158,6 @@ namespace UnityEngine {
 
         public T GetComponent<T>() where T : Component { return go.GetComponent<T>(); }
         public Component GetComponent(Type type) { return go.GetComponent(type); }
-        public Component GetComponent(string type) { return go.GetComponent(type); }
         public T[] GetComponents<T>() where T : Component { return go.GetComponents<T>(); }
         public T GetComponentInChildren<T>() where T : Component { return go.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() where T : Component { return go.GetComponentsInChildren<T>(); }
@@ -212,13 +206,6 @@ namespace UnityEngine {
         public void StopCoroutine(string methodName) {
             foreach (Coroutine c in EngineHost.routines) if (c.owner == this && c.methodName == methodName) c.done = true;
         }
-        public void StopAllCoroutines() {
-            foreach (Coroutine c in EngineHost.routines) if (c.owner == this) c.done = true;
-        }
-        public void Invoke(string methodName, float time) {
-            StartCoroutine(EngineHost.Delayed(this, methodName, time));
-        }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
@@ -256,8 +243,6 @@ namespace UnityEngine {
         public static bool isWebPlayer { get { return platform == RuntimePlatform.OSXWebPlayer || platform == RuntimePlatform.WindowsWebPlayer; } }
         public static SystemLanguage systemLanguage { get { return EngineHost.systemLanguage; } }
         public static int loadedLevel { get; internal set; } = -1;
-        public static string loadedLevelName { get; internal set; } = string.Empty;
-        public static int levelCount { get { return EngineHost.scenes.Count; } }
         public static void LoadLevel(int index) { EngineHost.pendingLevel = index; }
         public static void LoadLevel(string name) {
             foreach (KeyValuePair<int, KeyValuePair<string, Action>> s in EngineHost.scenes)
@@ -287,8 +272,6 @@ namespace UnityEngine {
     }
 
     public static class Debug {
-        public static void Log(object message) { EngineHost.Log(Convert.ToString(message)); }
-        public static void LogWarning(object message) { EngineHost.Log("warning: " + message); }
         public static void LogError(object message) { EngineHost.Log("error: " + message); }
     }
 
@@ -350,7 +333,7 @@ namespace UnityEngine {
             objects.Clear(); routines.Clear(); pendingDestroys.Clear(); built.Clear();
             pendingLevel = -1; levelLoadTime = fixedAccumulator = 0; building = quitRequested = false;
             Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0; Time.frameCount = 0; Time.timeScale = 1;
-            Application.loadedLevel = -1; Application.loadedLevelName = string.Empty;
+            Application.loadedLevel = -1;
             Screen.lockCursor = false; Screen.showCursor = true;
             Input.Clear(); GUI.Reset(); PlayerPrefs.Reload(); Resources.Clear(); Physics.ignored.Clear();
         }
@@ -365,7 +348,6 @@ namespace UnityEngine {
                 if (!go.keepOnLoad && !go.transform.root.gameObject.keepOnLoad) DestroyNow(go);
             Log("scene " + index + " loaded: " + scene.Key);
             Application.loadedLevel = index;
-            Application.loadedLevelName = scene.Key;
             levelLoadTime = Time.time;
             List<GameObject> kept = objects.ToList();
             building = true;
@@ -578,11 +560,6 @@ namespace UnityEngine {
                 if (Object.IsNull(c.owner)) { c.done = true; routines.Remove(c); continue; }
                 if (ready(c)) Advance(c);
             }
-        }
-
-        internal static IEnumerator Delayed(MonoBehaviour owner, string methodName, float time) {
-            yield return new WaitForSeconds(time);
-            Send(owner, methodName);
         }
 
         // Instantiate: clones the hierarchy, remaps references into it, then wakes the copy.

@@ -31,9 +31,7 @@ namespace UnityEngine {
         internal static Vector2 pressPosition;
 
         public static int touchCount { get { return touchList.Count; } }
-        public static Touch[] touches { get { return touchList.ToArray(); } }
         public static Touch GetTouch(int index) { return touchList[index]; }
-        public static bool multiTouchEnabled { get; set; } = true;
         public static Vector3 acceleration { get; private set; } = new Vector3(0, 0, -1);
         public static Vector3 mousePosition { get; private set; }
         public static string inputString { get; private set; } = string.Empty;
@@ -44,7 +42,6 @@ namespace UnityEngine {
             return 0f;
         }
         public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
-        public static bool GetMouseButton(int button) { return buttons[button]; }
         public static bool GetMouseButtonDown(int button) { return buttonsDown[button]; }
         public static bool GetMouseButtonUp(int button) { return buttonsUp[button]; }
 

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine, not the engine: textures, fonts, resources, materials, animation
 // and audio state (clip lengths, what plays), PlayerPrefs in a file and WWW over HTTP.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -16,8 +15,6 @@ namespace UnityEngine {
         public virtual int height { get; protected set; }
     }
 
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
-
     public class Texture2D : Texture {
         private readonly Color[] pixels;
         public Texture2D(int width, int height) {
@@ -26,7 +23,6 @@ namespace UnityEngine {
             pixels = new Color[width * height];
         }
         public void SetPixel(int x, int y, Color color) { pixels[y * width + x] = color; }
-        public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
         public void Apply() { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
     }
@@ -78,7 +74,6 @@ namespace UnityEngine {
         public bool enabled = true;
         private Material shared;
         public Material material { get { return shared ?? (shared = new Material { name = name + " (Instance)" }); } set { shared = value; } }
-        public Material sharedMaterial { get { return material; } set { shared = value; } }
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
@@ -103,20 +98,18 @@ namespace UnityEngine {
         internal bool queued;
         internal readonly List<Transform> mixing = new List<Transform>();
         public float length { get { return clip.length; } }
-        public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
         public void AddMixingTransform(Transform mix) { AddMixingTransform(mix, true); }
         public void AddMixingTransform(Transform mix, bool recursive) { if (!mixing.Contains(mix)) mixing.Add(mix); }
         public void RemoveMixingTransform(Transform mix) { mixing.Remove(mix); }
     }
 
-    public class Animation : Behaviour, IEnumerable, IEngineMessages {
+    public class Animation : Behaviour, IEngineMessages {
         public AnimationClip clip;
         public bool playAutomatically = true;
         public WrapMode wrapMode;
         private List<AnimationState> states = new List<AnimationState>();
 
         public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name && !s.queued); } }
-        public IEnumerator GetEnumerator() { return states.Where(s => !s.queued).ToList().GetEnumerator(); }
         public bool isPlaying { get { return states.Any(s => s.enabled); } }
 
         public void AddClip(AnimationClip clip, string newName) {
@@ -172,7 +165,6 @@ namespace UnityEngine {
         }
         public bool IsPlaying(string name) { return states.Any(s => s.name == name && s.enabled); }
         public void Stop() { foreach (AnimationState s in states) { s.enabled = false; s.time = 0; } states.RemoveAll(s => s.queued); }
-        public void Stop(string name) { foreach (AnimationState s in states.Where(s => s.name == name)) { s.enabled = false; s.time = 0; } }
         public void Sample() { }
 
         internal void Tick(float deltaTime) {
@@ -214,8 +206,8 @@ namespace UnityEngine {
         private float sourceVolume = 1f;
         [NonSerialized] private float playingUntil = -1f;
         public AudioClip clip;
-        public bool playOnAwake = true, loop, mute;
-        public float panLevel = 1f, pitch = 1f;
+        public bool playOnAwake = true, loop;
+        public float panLevel = 1f;
         public float volume { get { return sourceVolume; } set { sourceVolume = Mathf.Clamp01(value); } }
         public bool isPlaying { get { return clip != null && (loop ? playingUntil >= 0 : Time.realtimeSinceStartup < playingUntil); } }
 
@@ -274,7 +266,6 @@ namespace UnityEngine {
         public static string GetString(string key) { return GetString(key, string.Empty); }
         public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string s ? s : defaultValue; }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteKey(string key) { Values.Remove(key); }
         public static void DeleteAll() { Values.Clear(); }
         public static void Save() {
             File.WriteAllLines(EngineHost.prefsPath, Values.Select(p => (p.Value is int ? "int" : p.Value is float ? "float" : "string") + "\t" + Escape(p.Key) + "\t"

@@ -34,7 +34,6 @@ namespace UnityEngine {
         public Collider collider { get { return contacts[0].otherCollider; } }
         public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
     }
 
     public abstract class Collider : Component {
@@ -150,8 +149,6 @@ namespace UnityEngine {
             }
             return found;
         }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, ~0); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, ~0); }
 
         private static bool Overlap(Collider a, Collider b, out Vector3 point) {
             Vector3 ca = a.ClosestPoint(b.transform.position);
@@ -208,7 +205,7 @@ namespace UnityEngine {
     }
 
     public class Camera : Behaviour {
-        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
+        public float fieldOfView = 60f, nearClipPlane = 0.3f, orthographicSize = 5f;
         public bool orthographic;
 
         public static Camera main {

@@ -1,13 +1,10 @@
 // Stand-in for the Unity engine, not the engine: the Transform hierarchy.
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine {
 
-    public enum Space { World = 0, Self = 1 }
-
-    public class Transform : Component, IEnumerable {
+    public class Transform : Component {
         private Transform parentTransform;
         private readonly List<Transform> children = new List<Transform>();
         public Vector3 localPosition;
@@ -49,13 +46,10 @@ namespace UnityEngine {
         }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Transform root { get { Transform t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
-        public Transform FindChild(string name) { return Find(name); }
-        public Transform Find(string name) {
+        public Transform FindChild(string name) {
             Transform t = this;
             foreach (string part in name.Split('/')) {
                 t = t.children.FirstOrDefault(c => c.gameObject.name == part);
@@ -63,7 +57,6 @@ namespace UnityEngine {
             }
             return t;
         }
-        public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
         internal IEnumerable<Transform> Children() { return children; }
         // This transform and every one below it, depth first; inactive branches only when asked.
         internal IEnumerable<Transform> Descendants(bool includeInactive) {
@@ -79,20 +72,11 @@ namespace UnityEngine {
             return new Vector3(l.x / s.x, l.y / s.y, l.z / s.z);
         }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-        public void Translate(Vector3 translation, Space relativeTo) {
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
-        public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
-        public void Rotate(Vector3 eulerAngles, Space relativeTo) {
-            Quaternion q = Quaternion.Euler(eulerAngles);
-            if (relativeTo == Space.Self) localRotation = localRotation * q;
-            else rotation = q * rotation;
-        }
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
+        // Both in the transform's own space, as Unity's default Space.Self.
+        public void Translate(Vector3 translation) { position += TransformDirection(translation); }
+        public void Rotate(Vector3 eulerAngles) { localRotation = localRotation * Quaternion.Euler(eulerAngles); }
+        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
         public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
