@@ -170,9 +170,7 @@ namespace Example {
 
         // The closing sequence; a tap on an icon opens its page, a tap elsewhere fades to the menu.
         private static void BuildClosing() {
-            GameObject cam = Obj("Main Camera");
-            cam.tag = "MainCamera";
-            cam.AddComponent<Camera>();
+            GameObject cam = MainCamera();
             ThanksForPlaying thanks = cam.AddComponent<ThanksForPlaying>();
             thanks.backgroundImage = Tex("closing background", 1024, 768);
             thanks.adventureContinuesImage = Tex("adventure continues", 700, 120);
@@ -182,10 +180,7 @@ namespace Example {
             thanks.followUsOnImage = Tex("follow us on", 300, 60);
             thanks.facebookIconImage = Tex("facebook icon", 96, 96);
             thanks.twitterIconImage = Tex("twitter icon", 96, 96);
-            GameObject audio = Obj("Audio");
-            audio.AddComponent<AudioSetup>();
-            Source(Obj("Music Track", audio), Sound("closing music", 90f), true);
-            Source(Obj("Sound FX", audio));
+            Audio(Sound("closing music", 90f));
         }
     }
 }

@@ -18,9 +18,8 @@ namespace Example {
             new Vector3(-2.5f, -1.87f, 0), new Vector3(2.5f, -1.87f, 0), new Vector3(0, 1.87f, 0), new Vector3(0, -1.87f, 0) };
 
         private static void BuildComic(bool guiComics) {
-            GameObject cameraObject = Obj("Main Camera", null, new Vector3(0, 0, -3));
-            cameraObject.tag = "MainCamera";
-            Camera cam = cameraObject.AddComponent<Camera>();
+            GameObject cameraObject = MainCamera(new Vector3(0, 0, -3));
+            Camera cam = cameraObject.camera;
             cam.orthographic = true;
             cam.orthographicSize = 3.74f;
 
@@ -53,10 +52,7 @@ namespace Example {
                 Obj("Web Interface").AddComponent<WebInterface>();
             }
 
-            GameObject audio = Obj("Audio");
-            audio.AddComponent<AudioSetup>();
-            Source(Obj("Music Track", audio), Sound("comic music", 60f), true);
-            Source(Obj("Sound FX", audio));
+            Audio(Sound("comic music", 60f));
         }
     }
 }

@@ -77,9 +77,7 @@ namespace Example {
         // "Main Camera", "GUI" (HUD, pause, round failed, screen effects, ready/fight after the entry text's fade in), "Audio"
         // and "Web Interface" (mouse and keys on a desktop platform; on a phone it removes itself).
         public static GameObject BuildCameraGuiAndAudio(string entryText, AudioClip music) {
-            GameObject cam = Obj("Main Camera");
-            cam.tag = "MainCamera";
-            cam.AddComponent<Camera>();
+            GameObject cam = MainCamera();
             cam.AddComponent<CameraControl>();
 
             GameObject gui = Obj("GUI");
@@ -122,12 +120,7 @@ namespace Example {
             fadeIn.levelEntryText = entryText;
             fadeIn.behavioursToEnableAfterFadeIn = new MonoBehaviour[] { readyFight };
 
-            GameObject audio = Obj("Audio");
-            audio.AddComponent<AudioSetup>();
-            Source(Obj("Music Track", audio), music, true);
-            GameObject sfx = Obj("Sound FX", audio);
-            Source(sfx);
-            sfx.AddComponent<SoundEffectPlayerSource>().sounds = new[] { Sound("explosion", 1f), Sound("smash", 0.5f), Sound("whoosh", 0.4f),
+            Audio(music).AddComponent<SoundEffectPlayerSource>().sounds = new[] { Sound("explosion", 1f), Sound("smash", 0.5f), Sound("whoosh", 0.4f),
                 Sound("hit", 0.3f), Sound("splash", 0.5f), Sound("chop", 0.4f), Sound("enemy slash", 0.4f), Sound("throw", 0.3f) };
             Obj("Web Interface").AddComponent<WebInterface>();
             return gui;

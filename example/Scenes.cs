@@ -41,6 +41,23 @@ namespace Example {
             return source;
         }
 
+        // "Main Camera": tagged MainCamera, with a Camera.
+        public static GameObject MainCamera(Vector3 position = default(Vector3)) {
+            GameObject cam = Obj("Main Camera", null, position);
+            cam.tag = "MainCamera";
+            cam.AddComponent<Camera>();
+            return cam;
+        }
+        // "Audio" with AudioSetup, "Audio/Music Track" playing the music and "Audio/Sound FX", which it returns.
+        public static GameObject Audio(AudioClip music) {
+            GameObject audio = Obj("Audio");
+            audio.AddComponent<AudioSetup>();
+            Source(Obj("Music Track", audio), music, true);
+            GameObject sfx = Obj("Sound FX", audio);
+            Source(sfx);
+            return sfx;
+        }
+
         private static void BuildMainMenu() {
             GameObject music = Obj("Music");
             music.tag = "Music";
@@ -66,9 +83,7 @@ namespace Example {
             menuSounds.playOneRandomSoundOnly = false;
             Source(menuObject);
 
-            GameObject cameraObject = Obj("Main Camera", null, new Vector3(0, 30, -60));
-            cameraObject.tag = "MainCamera";
-            cameraObject.AddComponent<Camera>();
+            GameObject cameraObject = MainCamera(new Vector3(0, 30, -60));
             FadeIn fadeIn = cameraObject.AddComponent<FadeIn>();
             QuickPan pan = cameraObject.AddComponent<QuickPan>();
             pan.enabled = false;

@@ -50,12 +50,12 @@ namespace UnityEngine {
             touchList.Clear();
             touchList.AddRange(current);
             foreach (Touch t in current)
-                if (t.phase == TouchPhase.Began) pressPosition = new Vector2(t.position.x, Screen.height - t.position.y);
+                if (t.phase == TouchPhase.Began) pressPosition = Gui(t.position);
         }
         public static void SetMouse(Vector2 position, int button, bool down) {
             mousePosition = position;
             if (button < 0) return;
-            if (down) { buttonsDown[button] = !buttons[button]; pressPosition = new Vector2(position.x, Screen.height - position.y); }
+            if (down) { buttonsDown[button] = !buttons[button]; pressPosition = Gui(position); }
             else buttonsUp[button] = buttons[button];
             buttons[button] = down;
         }
@@ -64,19 +64,21 @@ namespace UnityEngine {
         public static void Type(string text) { inputString += text; }
         public static void Tilt(Vector3 value) { acceleration = value; }
 
-        // The pointer released in this frame, in GUI coordinates (origin top left), if any.
+        // A screen position (origin bottom left) in GUI coordinates (origin top left).
+        private static Vector2 Gui(Vector2 p) { return new Vector2(p.x, Screen.height - p.y); }
+        // The pointer released in this frame, in GUI coordinates, if any.
         internal static bool Released(out Vector2 at, out Vector2 from) {
             from = pressPosition;
             foreach (Touch t in touchList)
-                if (t.phase == TouchPhase.Ended) { at = new Vector2(t.position.x, Screen.height - t.position.y); return true; }
-            at = new Vector2(mousePosition.x, Screen.height - mousePosition.y);
+                if (t.phase == TouchPhase.Ended) { at = Gui(t.position); return true; }
+            at = Gui(mousePosition);
             return buttonsUp[0];
         }
         // The pointer held down in this frame, in GUI coordinates.
         internal static bool Held(out Vector2 at) {
             foreach (Touch t in touchList)
-                if (t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled) { at = new Vector2(t.position.x, Screen.height - t.position.y); return true; }
-            at = new Vector2(mousePosition.x, Screen.height - mousePosition.y);
+                if (t.phase != TouchPhase.Ended && t.phase != TouchPhase.Canceled) { at = Gui(t.position); return true; }
+            at = Gui(mousePosition);
             return buttons[0];
         }
 
