@@ -79,15 +79,7 @@ namespace Example {
             stats.backgroundImageB = Tex("stats background B", 1024, 768);
             stats.roundClearImage = Tex("round clear", 512, 128);
             Source(screen, Sound("round clear music", 30f));
-            GameObject end = Obj("End Of Level");
-            ComicSetter setter = end.AddComponent<ComicSetter>();
-            setter.comicToShow = boss + 1;
-            setter.levelAfterComic = FirstLevel + boss + 1;
-            FadeOut fade = end.AddComponent<FadeOut>();
-            fade.levelNumberToSwitchTo = ComicScene;
-            fade.endOfChapter = true;
-            end.active = false;
-            stats.endObjectToEnable = end;
+            stats.endObjectToEnable = EndOfChapter(boss + 1, FirstLevel + boss + 1);
             return behaviour;
         }
         // The HUD's first fade-in enables every behaviour on the boss: until then they wait disabled.

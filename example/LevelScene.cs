@@ -166,13 +166,19 @@ namespace Example {
             return first;
         }
 
-        // The hidden object that the last waypoint shows: it sets the next comic and fades to the comic scene.
-        public static GameObject EndOfChapter(int comic, int levelAfterComic) {
+        // The hidden object that the last waypoint (or a boss's stat screen) shows: it sets the next comic and
+        // fades to the comic scene. A chapter's end fades with endOfChapter set, so chapter play returns to the menu.
+        public static GameObject EndOfChapter(int comic, int levelAfterComic, bool chapterEnd = true) {
             GameObject end = Obj("End Of Chapter");
             ComicSetter setter = end.AddComponent<ComicSetter>();
             setter.comicToShow = comic;
             setter.levelAfterComic = levelAfterComic;
-            end.AddComponent<EndOfChapterController>();
+            if (chapterEnd) {
+                FadeOut fade = end.AddComponent<FadeOut>();
+                fade.levelNumberToSwitchTo = ComicScene;
+                fade.endOfChapter = true;
+            }
+            else end.AddComponent<EndOfChapterController>();
             end.active = false;
             return end;
         }

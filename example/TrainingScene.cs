@@ -46,6 +46,7 @@ namespace Example {
                 m.collider.enabled = false;
                 m.AddComponent<ObjectSpin>().enabled = false;
                 Projectile throwing = m.AddComponent<Projectile>();
+                throwing.source = ProjectileSource.EnemyProjectile;
                 throwing.enabled = false;
                 throwing.arced = true;
                 throwing.travelSpeed = 1;
@@ -100,7 +101,7 @@ namespace Example {
             melons.encouragementSpeechesWhenHit = Lines("Well blocked!", "Good, like a wall.", "Nothing gets past you.");
             melons.tauntSpeechesWhenMissed = Lines("Too slow! Melon in the face.", "Are you hungry? Block it, don't eat it!");
             path[2].speechToEnableBeforeOptions = Say(false, new MonoBehaviour[] { melons }, "Last drill: melons will fly at your face. Tap the shield as they come.");
-            path[2].objectToEnableOnPass = EndOfChapter(0, FirstLevel);
+            path[2].objectToEnableOnPass = EndOfChapter(0, FirstLevel, false);
         }
     }
 }

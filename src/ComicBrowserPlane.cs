@@ -153,17 +153,17 @@ public class ComicBrowserPlane : MonoBehaviour {
                 if (comics[PersistentGameData.comic].newChapter) {
                     if (PersistentGameData.comic == comics.Length - 1) {
                         PersistentGameData.gameCompleted = true;
-                        // hits / misses is float division. With zero misses it gives infinity or
-                        // NaN before the int cast. For example, 30 hits and 10 misses add 3000.
+                        // hits / misses (at least one) is float division. For example, 30 hits and
+                        // 10 misses add 3000.
                         PersistentGameData.totalScore += PersistentGameData.score + PersistentGameData.comboScore +
-                            (int)(((float)PersistentGameData.hits / (float)PersistentGameData.misses) * 1000.0f);
+                            (int)(((float)PersistentGameData.hits / (float)Mathf.Max(1, PersistentGameData.misses)) * 1000.0f);
                         PersistentGameData.comboScore = 0;
                         PersistentGameData.hits = 0;
                         PersistentGameData.misses = 0;
                         PersistentGameData.score = 0;
-                        // The second-to-last comic is taken as leading to the highest real level,
-                        // and the last comic's level is the one reached after completion.
-                        PersistentGameData.highestCompletedLevel = comics[comics.Length - 2].levelAfterComic;
+                        // Every level before the last comic's is completed, so the last comic's level,
+                        // the one reached after completion, is the highest completed level.
+                        PersistentGameData.highestCompletedLevel = comics[comics.Length - 1].levelAfterComic;
                         PersistentGameData.SaveGameData();
                         // The score is submitted before ResetSaveData clears the saved data.
                         if (InkNet.reference != null) {
@@ -174,7 +174,7 @@ public class ComicBrowserPlane : MonoBehaviour {
                         PersistentGameData.comic = 0;
                     }
                     else {
-                        PersistentGameData.totalScore += PersistentGameData.score + PersistentGameData.comboScore + (int)((float)PersistentGameData.hits / (float)PersistentGameData.misses * 1000.0f);
+                        PersistentGameData.totalScore += PersistentGameData.score + PersistentGameData.comboScore + (int)((float)PersistentGameData.hits / (float)Mathf.Max(1, PersistentGameData.misses) * 1000.0f);
                         PersistentGameData.NewLevelSave(comics[PersistentGameData.comic].levelAfterComic, PersistentGameData.comic + 1);
                     }
                 }

@@ -131,9 +131,9 @@ public class StatScreen : MonoBehaviour
 		
 		comboBonus = PersistentGameData.comboScore;
 		
-		// Ratio of hits to misses, times 1000, truncated to int. For example, 30 hits and 10
-		// misses give 3000.
-		accuracyBonus = (int)(((float)PersistentGameData.hits / (float)PersistentGameData.misses) * 1000);
+		// Ratio of hits to misses (at least one), times 1000, truncated to int. For example, 30 hits
+		// and 10 misses give 3000.
+		accuracyBonus = (int)(((float)PersistentGameData.hits / (float)Mathf.Max(1, PersistentGameData.misses)) * 1000);
 		
 		// Worked out once at start, so the total line jumps straight to this value rather than
 		// counting.

@@ -153,6 +153,8 @@ namespace Tests {
                 Assert.Equal(1, PersistentGameData.misses);
                 Boss.health = 1;
                 Until(g, () => { g.Do(Shoot); return Boss.health < 1; });
+                // A perfect round: its accuracy bonus is taken as over one miss.
+                PersistentGameData.misses = 0;
                 int score = PersistentGameData.score, combo = PersistentGameData.comboScore, accuracy = PersistentGameData.hits * 1000;
                 Assert.True(score > 0);
                 Until(g, () => GameObject.Find("Stat Screen").GetComponent<StatScreen>().enabled, 5);

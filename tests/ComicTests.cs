@@ -9,14 +9,14 @@ namespace Tests {
     public class ComicTests {
         const string Next = "drag 800 400 200 400", Back = "drag 200 400 800 400", DebugButton = "tap 20 20";
 
-        // Opens comic `comic` from the main menu with a round's results to add up.
+        // Opens comic `comic` from the main menu with a perfect round's results to add up.
         static GameRun Comic(int comic, params string[] options) {
             GameRun g = new GameRun(null, options);
             PersistentGameData.comic = comic;
             PersistentGameData.score = 500;
             PersistentGameData.comboScore = 200;
             PersistentGameData.hits = 30;
-            PersistentGameData.misses = 10;
+            PersistentGameData.misses = 0;
             PersistentGameData.waypoint = "Waypoint 3";
             EngineHost.LoadLevelNow(1);
             return g.Do("wait 1");
@@ -39,7 +39,7 @@ namespace Tests {
                 Assert.Equal(new Vector3(0, 0, -3), cam.position);
                 g.Do(Next, Next, Next, Next, "wait 0.2");
                 Assert.True(g.Shows("Loading..."));
-                Assert.Equal(new[] { 4, 2, 3700, 0, 0 }, Saved("level", "comic", "totalScore", "score", "hits"));
+                Assert.Equal(new[] { 4, 2, 30700, 0, 0 }, Saved("level", "comic", "totalScore", "score", "hits"));
                 AssertLoaded(g, 4);
             }
             using (GameRun g = Comic(0, "--width", "960", "--height", "640")) {
@@ -70,9 +70,9 @@ namespace Tests {
                 g.Do(Next, Next, Next, Next, "wait 0.2");
                 Assert.False(g.Shows("Loading..."));
                 Assert.InRange(g.Screen.Last(d => d.kind == "texture").alpha, 0.1f, 1f);
-                Assert.Equal(new[] { 1, 7, 0, 0, 0 }, Saved("completed", "highlevel", "level", "comic", "totalScore"));
+                Assert.Equal(new[] { 1, 8, 0, 0, 0 }, Saved("completed", "highlevel", "level", "comic", "totalScore"));
                 AssertLoaded(g, 8);
-                Assert.Contains(server.Requests, r => r.StartsWith("register_score.php type=hs&devid=me&name=Kuro&score=13700"));
+                Assert.Contains(server.Requests, r => r.StartsWith("register_score.php type=hs&devid=me&name=Kuro&score=40700"));
             }
             using (GameRun g = new GameRun()) {
                 PlayerPrefs.SetInt("level", 5);
@@ -132,13 +132,9 @@ namespace Tests {
                 PersistentGameData.paused = true;
                 g.Do(DebugButton, "wait 1");
                 Assert.Equal(0, Application.loadedLevel);
-                PersistentGameData.chapterPlay = true;
-                EngineHost.LoadLevelNow(1);
-                Camera.main.gameObject.AddComponent<FadeOut>().endOfChapter = true;
-                g.Do("wait 1");
-                Assert.True(Application.loadedLevel == 0 && !PersistentGameData.chapterPlay);
             }
-            // The first level: its entry text, then ready/fight; its end sets comic 1 and fades to it outside chapter play.
+            // The first level: its entry text, then ready/fight; its end sets comic 1 and fades to it outside chapter play,
+            // and ends chapter play on the main menu.
             using (GameRun g = new GameRun()) {
                 EngineHost.LoadLevelNow(3);
                 ReadyFight ready = GameObject.Find("GUI/Ready Fight").GetComponent<ReadyFight>();
@@ -156,7 +152,8 @@ namespace Tests {
                     end.active = true;
                     g.Do(c == 2 ? "wait 0.05" : "wait 1");
                     Assert.Equal(1, PersistentGameData.comic);
-                    Assert.Equal(c == 0 ? 3 : 1, Application.loadedLevel);
+                    Assert.Equal(c == 0 ? 0 : 1, Application.loadedLevel);
+                    Assert.False(PersistentGameData.chapterPlay);
                 }
             }
         }

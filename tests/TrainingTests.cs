@@ -84,6 +84,13 @@ namespace Tests {
                 Until(g, () => g.Logged("scene 1 loaded"));
                 Assert.Equal(0, PersistentGameData.comic);
             }
+            // Left before its melons are thrown, the training ends quietly.
+            using (GameRun g = new GameRun()) {
+                EngineHost.LoadLevelNow(2);
+                g.Do("wait 1");
+                EngineHost.LoadLevelNow(0);
+                Assert.False(g.Logged("exception"));
+            }
         }
     }
 }
