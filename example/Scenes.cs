@@ -73,7 +73,6 @@ namespace Example {
             menu.horizontalSliderImage = Tex("slider", 397, 42);
             menu.horizontalSliderThumb = Tex("slider thumb", 42, 42);
             menu.highScoresButtonImage = Tex("high scores button", 120, 120);
-            menu.chapterAnimationSpeed = 1500f;
             string[] names = { "The Dojo Rooftops", "The First Guardian", "The Sky Fortress", "The Shadow Halls", "The Lava Works" };
             menu.chapters = new levelOption[names.Length];
             for (int i = 0; i < names.Length; i++)

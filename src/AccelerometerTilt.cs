@@ -41,8 +41,8 @@ public class AccelerometerTilt : MonoBehaviour
 			xAcceleration = 0.25f;
 		}
 	
-		desiredPosition.x = -( yAcceleration * limit );
-		desiredPosition.y = -( xAcceleration * limit );
+		desiredPosition.x += -( yAcceleration * limit );
+		desiredPosition.y += -( xAcceleration * limit );
 		
 		this.transform.position = Vector3.Lerp( this.transform.position, desiredPosition, Time.deltaTime * 5.0f );
 	}

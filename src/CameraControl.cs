@@ -305,7 +305,7 @@ public class CameraControl : MonoBehaviour
 			waypointDeltaOffsetTimeCount += Time.deltaTime * waypointDeltaOffsetSpeed;
 		}
 
-		waypointOffsetInProgress = true;
+		waypointOffsetInProgress = false;
 		yield return null;
 	}
 	

@@ -286,7 +286,7 @@ public class ComicBrowser : MonoBehaviour {
         }
 
         //Calculate number of page.
-        if (Screen.width > 1000) {
+        if (Screen.width >= 1000) {
             if (currentPage == 0) {
                 pageCount = 1;
             }

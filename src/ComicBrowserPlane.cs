@@ -52,7 +52,7 @@ public class ComicBrowserPlane : MonoBehaviour {
 
     private void Start() {
         Initialise();
-        StartCoroutine(DoReposition());
+        StartCoroutine("DoReposition");
 
         if (!PersistentGameData.chapterPlay) {
             PersistentGameData.level = 1;
@@ -124,8 +124,8 @@ public class ComicBrowserPlane : MonoBehaviour {
                         }
 
                         if (movingPositions) {
-                            // Stopping by name works only for coroutines started by name. The one
-                            // started in Start is a plain call and cannot be stopped this way.
+                            // Stopping by name works only for coroutines started by name, as every
+                            // one here is.
                             StopCoroutine("DoReposition");
                             StartCoroutine("DoReposition");
                         }

@@ -72,7 +72,8 @@ public class InkNet : MonoBehaviour {
 			framerateCounter = 0;
 			framerateCounts = 0;
 			lastFrameCount = Time.frameCount;
-			// Started by name so SubmitLevel can stop it with StopCoroutine.
+			// Started by name so SubmitLevel, or the next level's load, can stop it with StopCoroutine.
+			StopCoroutine("CountFPS");
 			StartCoroutine("CountFPS");
 		}
 	}
@@ -136,7 +137,8 @@ public class InkNet : MonoBehaviour {
 		}
 		else
 		{
-			string[] requests = requestQueue.Split('\n');
+			string sentRequests = requestQueue;
+			string[] requests = sentRequests.Split('\n');
 			int i = 0;
 			while(i<requests.Length)
 			{
@@ -147,8 +149,8 @@ public class InkNet : MonoBehaviour {
 				i++;
 			}
 			
-			// Requests queued while this loop was running are cleared along with the sent ones.
-			requestQueue = string.Empty;
+			// Only the sent requests are removed; any queued while this loop was running stay.
+			requestQueue = requestQueue.StartsWith(sentRequests, StringComparison.Ordinal) ? requestQueue.Substring(sentRequests.Length) : requestQueue;
 			
 			PlayerPrefs.SetString("requestQueue", requestQueue);
 			yield return null;

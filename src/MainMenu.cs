@@ -713,9 +713,9 @@ public class MainMenu : MonoBehaviour {
 			// going right
 			while ( chapterImageRect.x > -chapterImageRect.width ){
 				yield return new WaitForEndOfFrame();
-				// The speed is in pixels per second. At chapterAnimationSpeed 2 and 60 frames per
-				// second, each frame moves about 0.033 pixels.
-				chapterImageRect.x -= Time.deltaTime * chapterAnimationSpeed;
+				// The speed is in screen widths per second. At chapterAnimationSpeed 2 on a 1024 px
+				// screen, each frame at 60 frames per second moves about 34 pixels.
+				chapterImageRect.x -= Time.deltaTime * chapterAnimationSpeed * Screen.width;
 			}
 		
 			// Snapping to the exact edge removes the overshoot left by the last frame step before
@@ -728,7 +728,7 @@ public class MainMenu : MonoBehaviour {
 		
 			while ( chapterImageRect.x > originalChapterImageRectX ){
 				yield return new WaitForEndOfFrame();
-				chapterImageRect.x -= Time.deltaTime * chapterAnimationSpeed;
+				chapterImageRect.x -= Time.deltaTime * chapterAnimationSpeed * Screen.width;
 			}
 			// Ending exactly on the stored x prevents drift building up over repeated switches.
 			chapterImageRect.x = originalChapterImageRectX;
@@ -736,7 +736,7 @@ public class MainMenu : MonoBehaviour {
 			// going left
 			while ( chapterImageRect.x < Screen.width ){
 				yield return new WaitForEndOfFrame();
-				chapterImageRect.x += Time.deltaTime * chapterAnimationSpeed;
+				chapterImageRect.x += Time.deltaTime * chapterAnimationSpeed * Screen.width;
 			}
 		
 			chapterImageRect.x = (float)Screen.width;
@@ -745,7 +745,7 @@ public class MainMenu : MonoBehaviour {
 		
 			while ( chapterImageRect.x < originalChapterImageRectX ){
 				yield return new WaitForEndOfFrame();
-				chapterImageRect.x += Time.deltaTime * chapterAnimationSpeed;
+				chapterImageRect.x += Time.deltaTime * chapterAnimationSpeed * Screen.width;
 			}
 			chapterImageRect.x = originalChapterImageRectX;
 		}

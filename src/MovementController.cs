@@ -90,7 +90,7 @@ public class MovementController : MonoBehaviour
 			if (foundWaypoint==true) //We found the starting point!
 			{
 				//Make it our first waypoint
-				firstWaypoint.tag=string.Empty;
+				firstWaypoint.tag="Untagged";
 				tempWaypoint.tag="First Waypoint";
 				transform.rotation=tempWaypoint.transform.rotation;
 				transform.position=tempWaypoint.transform.position;
@@ -328,8 +328,8 @@ public class MovementController : MonoBehaviour
 				}
 				else
 				{
-					//Have the enemies spawn around the player
-					stopped=false;
+					//Have the enemies spawn around the player, who keeps running unless the path ends here
+					stopped=(waypoint.nextWaypoint==null);
 
 					for (int index=0; index<waypoint.spawnGroupsToEnableOnPass.Length; index++)
 					{
@@ -629,8 +629,11 @@ public class MovementController : MonoBehaviour
 			currentSpawnGroup++;
 		}
 		
-		//Keep moving now
-		UnStop();
+		//Keep moving now, unless the path ends here
+		if (currentWaypoint.nextWaypoint!=null)
+		{
+			UnStop();
+		}
 		
 		yield return null;
 		

@@ -25,8 +25,9 @@ public class RandomSpawn : MonoBehaviour
 	{
 		if(useOnce)
 		{
+			childTransforms = GetComponentsInChildren<Transform>();
+			enemyParentObject = new GameObject("Enemy Parent");
 			Spawn();
-			Destroy(gameObject);
 		}
 		else
 		{
@@ -138,9 +139,12 @@ public class RandomSpawn : MonoBehaviour
 	{
 		finished = false;
 		
+		// A use-once spawner has spawned everything by now and removes itself; its enemies stay
+		// under their own parent.
 		if(useOnce)
 		{
 			finished = true;
+			Destroy(gameObject);
 			yield return null;
 		}
 		

@@ -121,6 +121,9 @@ public class SlimmyBehaviour : MonoBehaviour {
 		if (crouching) {
 			StopCoroutine("CrouchLikeASlimmy");
 		}
+		if (reachedPlayer) {
+			StopCoroutine("KamikazeLikeASlimmy");
+		}
 		animation.CrossFade("dead", 0.2f);
 		yield return null;
 	}

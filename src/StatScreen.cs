@@ -469,7 +469,7 @@ public class StatScreen : MonoBehaviour
 		comicFinished = true;
 		
 		// The rate makes each line take about secondsToCountEachScore. For example, 10000 over 0.5
-		// s is 20000 per second, or about 333 per frame at 60 fps.
+		// s is 20000 per second, or about 333 per frame at 60 fps; a line counts at least 1 a frame.
 		valuesIncreaseSpeed = (float)score/secondsToCountEachScore;
 				
 		while(scoreDisplay < score)
@@ -479,7 +479,7 @@ public class StatScreen : MonoBehaviour
 				break;
 			}
 			
-			scoreDisplay += (int)(Time.deltaTime * valuesIncreaseSpeed);
+			scoreDisplay += Mathf.Max(1, (int)(Time.deltaTime * valuesIncreaseSpeed));
 			
 			yield return new WaitForEndOfFrame();
 		}
@@ -496,7 +496,7 @@ public class StatScreen : MonoBehaviour
 				break;
 			}
 			
-			comboBonusDisplay += (int)(Time.deltaTime * valuesIncreaseSpeed);
+			comboBonusDisplay += Mathf.Max(1, (int)(Time.deltaTime * valuesIncreaseSpeed));
 			
 			yield return new WaitForEndOfFrame();
 		}
@@ -512,7 +512,7 @@ public class StatScreen : MonoBehaviour
 				break;
 			}
 			
-			accuracyBonusDisplay += (int)(Time.deltaTime * valuesIncreaseSpeed);
+			accuracyBonusDisplay += Mathf.Max(1, (int)(Time.deltaTime * valuesIncreaseSpeed));
 			
 			yield return new WaitForEndOfFrame();
 		}

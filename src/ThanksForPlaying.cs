@@ -119,7 +119,7 @@ public class ThanksForPlaying : MonoBehaviour
 	void Update()
 	{
 		// The exact comparison works because DoSequence sets this to exactly 1.0 at the end.
-		if(followUsAlpha == 1.0f)
+		if(followUsAlpha == 1.0f && GetComponent<FadeOut>() == null)
 		{
 			if(Input.touchCount > 0)
 			{
@@ -140,7 +140,7 @@ public class ThanksForPlaying : MonoBehaviour
 					// Tap anywhere else
 					else
 					{
-						// Any other tap adds a FadeOut that switches to level 0.
+						// Any other tap adds the one FadeOut, which switches to level 0.
 						FadeOut fadeOut = gameObject.AddComponent<FadeOut>();
 				
 						fadeOut.levelNumberToSwitchTo = 0;

@@ -60,10 +60,11 @@ public class WeaponController : MonoBehaviour
 			if (Physics.Raycast(Camera.main.ScreenPointToRay(screenCenter),out rayData,500,raycastLayerMask))
 			{
 				//Use ray data to determine how close we are to target
-				if ((canSlash==true && rayData.distance<=slashDistance))
+				if ((canSlash==true && rayData.distance<=slashDistance && rayData.transform.GetComponent<Enemy>()!=null))
 				{
-					//We're close enough for a melee cut
+					//We're close enough for a melee cut, which plays its own animation and reload
 					Slash();
+					return;
 				}
 				else
 				{

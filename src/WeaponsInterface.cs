@@ -107,9 +107,9 @@ public class WeaponsInterface : MonoBehaviour
 							shootButtonIsDown = true;
 						}
 						
-						// A new touch that also started a shoot press in this frame cannot trigger
-						// a block.
-						if(!shootButtonIsDown && !blockButtonIsDown)
+						// A new touch on the shoot button cannot also trigger a block; a shoot
+						// button held by another finger does not stop one.
+						if(!shootButtonRect.Contains(new Vector2(t.position.x, Screen.height - t.position.y)) && !blockButtonIsDown)
 						{
 							if(blockButtonRect.Contains(new Vector2(t.position.x, Screen.height - t.position.y)))
 							{
@@ -288,8 +288,8 @@ public class WeaponsInterface : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Runs on every enable, including the first, so on startup DoFadeIn and DoFadeInFirst both
-	/// raise fadeValue together.
+	/// Runs on every enable, including the first, so on startup DoFadeIn raises fadeValue while
+	/// DoFadeInFirst waits for it.
 	/// </summary>
 	private void OnEnable()
 	{
@@ -342,16 +342,15 @@ public class WeaponsInterface : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Like DoFadeIn, but on finishing it also enables player movement and every behaviour on the
-	/// boss, if there is one.
+	/// Waits for the fade-in that OnEnable starts by name, then also enables player movement and
+	/// every behaviour on the boss, if there is one. A speech bubble's fade-out can stop that fade,
+	/// and this waits until the fade-in after the speech has finished.
 	/// </summary>
 	private IEnumerator DoFadeInFirst()
 	{
 		fading = true;
 		while(fadeValue < 1.0f)
 		{
-			fadeValue += 2f * Time.deltaTime;
-	
 			yield return new WaitForEndOfFrame();
 		}
 		

@@ -37,9 +37,9 @@ public class WebInterface : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if (Application.loadedLevel == 1) {
-			if (Input.GetMouseButtonUp(0)) {
+			if (Input.GetMouseButtonUp(0) && GetComponent<FadeOut>() == null) {
 				// A click starts the level that follows the current comic and advances the comic
-				// index by one before fading to that level.
+				// index by one before fading to that level; clicks during the fade are ignored.
 				ComicBrowserPlane browser = Camera.main.GetComponent<ComicBrowserPlane>();
 				PersistentGameData.NewLevelSave(browser.comics[PersistentGameData.comic].levelAfterComic, (PersistentGameData.comic+1));
 				FadeOut fade = gameObject.AddComponent<FadeOut>();

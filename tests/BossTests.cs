@@ -10,12 +10,14 @@ namespace Tests {
     public class BossTests {
         const string Shoot = "tap 939 683", Block = "tap 939 533";
 
-        // Loads a boss level with the power given and runs until the HUD's fade-in has started the boss.
+        // Loads a boss level with the power given and runs until the HUD's fade-in has started the boss
+        // (its behaviours' Start runs in the frame after they are enabled).
         static GameRun Fight(int scene, int power = 30) {
             GameRun g = new GameRun();
             PersistentGameData.powerLevel = power;
             EngineHost.LoadLevelNow(scene);
             Until(g, () => Boss.enabled);
+            g.Do("wait 0.02");
             return g;
         }
         static void Until(GameRun g, Func<bool> done, float seconds = 40) {

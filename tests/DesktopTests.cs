@@ -39,7 +39,7 @@ namespace Tests {
                 Assert.True(!Screen.lockCursor && Screen.showCursor);
                 Assert.Null(GameObject.Find("Web Interface").GetComponent<WebInterface>());
                 EnemyTests.Until(g, () => Application.loadedLevel == 1);
-                g.Do("wait 0.5", "click");
+                g.Do("wait 0.5", "click", "wait 0.1", "click");
                 Assert.Equal(new[] { 4, 2 }, new[] { PlayerPrefs.GetInt("level"), PlayerPrefs.GetInt("comic") });
                 EnemyTests.Until(g, () => Application.loadedLevel == 4);
             }

@@ -76,8 +76,10 @@ namespace Tests {
                 away = Away(shooter);
                 g.Do("wait 0.1");
                 Assert.True(Plays(shooter, "run") && Away(shooter) < away);
+                // Killed in its slash's wind-up, the shooter stays for its death clip.
+                Until(g, () => Plays(shooter, "slash"));
                 foreach (Enemy x in new[] { shooter, hopper, crouch, fatty }) x.HitDamage(9);
-                g.Do("wait 0.3");
+                g.Do("wait 0.6");
                 Assert.True(Plays(shooter, "dead") && Plays(hopper, "dead") && Plays(crouch, "dead") && Plays(fatty, "dead"));
                 g.Do("wait 3");
                 Assert.Empty(In("Spawn Group 4"));
@@ -85,7 +87,7 @@ namespace Tests {
         }
 
         [Fact]
-        public void DragonfliesWanderThenFlyAtTheFaceLavaBugsCrawlAndTheKilledOnesHurtNobody() {
+        public void DragonfliesWanderThenFlyAtTheFaceLavaBugsCrawlTheKilledOnesHurtNobodyAndAUseOnceSpawnerSpawnsAll() {
             using (GameRun g = Resume("Rooftop 2", 30)) {
                 Until(g, () => Find("Spawn Group 5/Dragonfly(Clone)") != null);
                 Enemy fly = Find("Spawn Group 5/Dragonfly(Clone)"), bug = null;
@@ -109,6 +111,14 @@ namespace Tests {
                 SlashesAndGoes(g, bug, 3);
                 SlashesAndGoes(g, fly);
                 Assert.Equal(24, PersistentGameData.powerLevel);
+
+                // A use-once spawner spawns all it is given at once, then removes itself.
+                GameObject grunt = Example.Scenes.Grunt("Once Grunt", 3, Example.Scenes.Shot("Once Shot", ProjectileSource.EnemyProjectile, 12));
+                Example.Scenes.RandomSpawner("Use Once", Player.position + new Vector3(0, 0, 12), 2, new[] { grunt },
+                    new Vector3(-2, 0, 0), new Vector3(0, 0, 2), new Vector3(2, 0, 0)).useOnce = true;
+                g.Do("wait 2");
+                Assert.Null(GameObject.Find("Use Once"));
+                Assert.Equal(2, GameObject.Find("Enemy Parent/Once Grunt(Clone)").transform.parent.childCount);
             }
         }
 

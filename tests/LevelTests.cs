@@ -79,6 +79,33 @@ namespace Tests {
         }
 
         [Fact]
+        public void ASpeechDuringTheHudsFirstFadeInFadesItOutAndThePlayerSetsOffAfterIt() {
+            using (GameRun g = Resume("")) {
+                WeaponsInterface hud = GameObject.Find("GUI/Weapons Interface").GetComponent<WeaponsInterface>();
+                Until(g, () => hud.enabled);
+                g.Do("wait 0.1");
+                GameObject.Find("Speech sensei").GetComponent<SpeechBubble>().enabled = true;
+                g.Do("wait 1");
+                Assert.False(hud.enabled);
+                g.Do("tap 562 643", "tap 562 643", "wait 0.1", "tap 562 643", "tap 562 643", "wait 1");
+                Until(g, () => Player.position.z > 0);
+            }
+        }
+
+        // The last waypoint's spawn groups, with the player stopped for them or not, leave the player at the end.
+        [Fact]
+        public void SpawnGroupsAtThePathsEndLeaveThePlayerThereAsTheChapterEnds() {
+            foreach (bool stop in new[] { true, false })
+                using (GameRun g = Resume("Rooftop 3", 30)) {
+                    Waypoint end = GameObject.Find("Waypoint 5").GetComponent<Waypoint>();
+                    end.stopPlayerHere = stop;
+                    end.spawnGroupsToEnableOnPass = new[] { Example.Scenes.Group("End Group", null, 4) };
+                    Until(g, () => g.Logged("scene 1 loaded"), 60);
+                    Assert.False(g.Logged("exception"));
+                }
+        }
+
+        [Fact]
         public void AimedShurikensHitScoreAndComboSlashesReachAndAShotAtNothingMisses() {
             using (GameRun g = Resume("Waypoint 3", 49)) {
                 Transform player = Player, cam = Camera.main.transform;
@@ -101,10 +128,19 @@ namespace Tests {
                 Until(g, () => Grunt(2) != null && Grunt(2).transform.position == new Vector3(0.6f, 0, 49.8f));
                 Enemy rusher = Grunt(2);
                 g.Do(Shoot, "wait 0.3");
-                Assert.True(g.Logged("sound: slash on Player"));
+                Assert.True(g.Logged("sound: slash on Player") && Player.animation.IsPlaying("slash"));
                 Assert.True(rusher.health < 1);
                 Assert.Equal(5200 + 5300, PersistentGameData.score);
                 Assert.Equal(3, PersistentGameData.hits);
+
+                // A wall within slash distance is no enemy to cut: the shuriken is thrown at it, and misses.
+                GameObject wall = new GameObject("Wall");
+                wall.AddComponent<BoxCollider>();
+                g.Do("wait 1");
+                wall.transform.position = cam.position + cam.forward * 2;
+                g.Do(Shoot, "wait 1");
+                Assert.Equal(1, PersistentGameData.misses);
+                UnityEngine.Object.Destroy(wall);
 
                 Until(g, () => player.position.z > 48);
                 g.Do("drag 300 300 700 300");
@@ -112,9 +148,9 @@ namespace Tests {
                 Assert.InRange(yaw, 30f, 40.01f);
                 g.Do(Shoot, "wait 1");
                 Assert.InRange(Mathf.DeltaAngle(player.eulerAngles.y, cam.eulerAngles.y), 0f, yaw / 2);
-                Assert.Equal(0, PersistentGameData.misses);
-                g.Do("wait 2.5");
                 Assert.Equal(1, PersistentGameData.misses);
+                g.Do("wait 2.5");
+                Assert.Equal(2, PersistentGameData.misses);
                 Assert.Equal(3, PersistentGameData.hits);
             }
         }

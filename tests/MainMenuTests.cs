@@ -24,6 +24,8 @@ namespace Tests {
                 float x = cam.position.x;
                 g.Do("tilt 0 0.5", "wait 2");
                 Assert.True(cam.position.x < x - 3);
+                // The tilt offsets the pan's end (y 2) by at most 2.5 down.
+                Assert.InRange(cam.position.y, -0.6f, -0.4f);
 
                 EngineHost.LoadLevelNow(0);
                 g.Do("wait 2");

@@ -93,11 +93,11 @@ namespace Tests {
         }
 
         [Fact]
-        public void RequestsMadeOfflineAreQueuedAndSentWithTheRegistrationAtTheNextStart() {
+        public void RequestsMadeOfflineAreQueuedAndSentWithTheRegistrationAtTheNextStartKeepingOnesQueuedMeanwhile() {
             string prefs = Path.GetTempFileName();
             using (GameRun g = new GameRun(prefs, "--host", GameServer.HostOption(1), "--device", "me")) {
                 g.Do("wait 1");
-                InkNet.reference.SendAnalyticsData("1", "3|Waypoint 2");
+                for (int i = 2; i < 40; i++) InkNet.reference.SendAnalyticsData("1", "3|Waypoint " + i);
                 g.Do("wait 1");
                 Assert.Contains("analytics.php?type=1&val=3%7cWaypoint+2", PlayerPrefs.GetString("requestQueue"), StringComparison.OrdinalIgnoreCase);
                 Assert.False(PlayerPrefs.HasKey("registered"));
@@ -105,11 +105,13 @@ namespace Tests {
             }
             using (GameServer server = new GameServer())
             using (GameRun g = new GameRun(prefs, "--host", server.Host, "--device", "me")) {
-                g.Do("wait 2");
+                EnemyTests.Until(g, () => PlayerPrefs.GetInt("registered") == 1 && server.Requests.Any(r => r.StartsWith("analytics.php type=1&val=3%7cWaypoint+", StringComparison.OrdinalIgnoreCase)));
                 Assert.Single(server.Requests, r => r.StartsWith("register_device.php devid=me&devos=Android"));
-                Assert.Contains(server.Requests, r => r.StartsWith("analytics.php type=1&val=3%7cWaypoint+2", StringComparison.OrdinalIgnoreCase));
-                Assert.Equal(1, PlayerPrefs.GetInt("registered"));
-                Assert.Equal(string.Empty, PlayerPrefs.GetString("requestQueue"));
+                // The connection is lost while the queue is sent: a request made then is queued and kept.
+                server.Dispose();
+                InkNet.reference.SendAnalyticsData("2", "late");
+                EnemyTests.Until(g, () => !PlayerPrefs.GetString("requestQueue").Contains("Waypoint"));
+                Assert.Equal("\n" + InkNet.currentBaseURL + "analytics.php?type=2&val=late", PlayerPrefs.GetString("requestQueue"));
             }
             File.Delete(prefs);
         }

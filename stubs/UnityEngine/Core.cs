@@ -73,7 +73,11 @@ namespace UnityEngine {
 
         public Transform transform { get { return (Transform)components[0]; } }
         public GameObject gameObject { get { return this; } }
-        public string tag { get { return objectTag; } set { objectTag = value; } }
+        // As in the engine, a tag must be defined, and an empty one never is.
+        public string tag {
+            get { return objectTag; }
+            set { if (string.IsNullOrEmpty(value)) throw new UnityException("Tag: " + value + " is not defined."); objectTag = value; }
+        }
 
         public bool active {
             get { return activeSelf; }
@@ -208,6 +212,7 @@ namespace UnityEngine {
         }
     }
 
+    public class UnityException : Exception { public UnityException(string message) : base(message) { } }
     public class YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction {
         internal float seconds;
