@@ -23,16 +23,11 @@ public class RandomSpawn : MonoBehaviour
 
 	private void Start()
 	{
+		childTransforms = GetComponentsInChildren<Transform>();
+		enemyParentObject = new GameObject("Enemy Parent");
 		if(useOnce)
 		{
-			childTransforms = GetComponentsInChildren<Transform>();
-			enemyParentObject = new GameObject("Enemy Parent");
 			Spawn();
-		}
-		else
-		{
-			childTransforms = GetComponentsInChildren<Transform>();
-			enemyParentObject = new GameObject("Enemy Parent");
 		}
 	}
 	
